@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-    public enum Ease { Linear, InQuart, OutBack, OutBounce }
+    public enum Ease { InQuart, OutBack, OutBounce }
 
     public enum RotateMode { LocalAxisAdd }
 
@@ -39,20 +39,14 @@ namespace DG.Tweening
         }
 
         /// <summary>Stops the target's tweens; with complete they jump to their end first.</summary>
-        public static int Kill(object targetOrId, bool complete = false)
+        public static void Kill(object targetOrId, bool complete = false)
         {
             var hit = tweens.FindAll(t => t.target == targetOrId);
             tweens.RemoveAll(hit.Contains);
             if (complete) hit.ForEach(t => t.Complete());
-            return hit.Count;
         }
 
-        public static int KillAll(bool complete = false)
-        {
-            int n = tweens.Count;
-            tweens.Clear();
-            return n;
-        }
+        public static void KillAll() => tweens.Clear();
 
         internal static void Update(float deltaTime)
         {

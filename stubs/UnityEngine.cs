@@ -247,8 +247,6 @@ namespace UnityEngine
             currentVelocity = (currentVelocity - temp * omega) * decay;
             return target + (change + temp) * decay;
         }
-
-        public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
     }
 
     public struct Color
@@ -288,7 +286,7 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width = 1080, height = 1920;
+        public static int height = 1920;
     }
 
     public enum RuntimePlatform { OSXEditor, WindowsEditor, LinuxPlayer }
@@ -340,7 +338,7 @@ namespace UnityEngine
         {
             var dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path));
             var found = Directory.GetFiles(dir, Path.GetFileName(path) + ".*").FirstOrDefault();
-            return found == null ? null : new TextAsset { name = path, text = File.ReadAllText(found) } as T;
+            return found == null ? null : new TextAsset { text = File.ReadAllText(found) } as T;
         }
 
         public static void UnloadAsset(Object assetToUnload) { }

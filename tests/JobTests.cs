@@ -36,15 +36,14 @@ public class JobTests
         var s = Play.Fresh();
         Assert.True(s.Click("btn_start"));
         Assert.True(s.Shows("hud/lifeNode/num_life: 3"));
-        s.Down();
-        s.Up();
+        var touch = s.hud.touchImg.GetComponent<UnityEngine.EventSystems.EventTrigger>();
+        Assert.False(touch.enabled);
         s.Run(2.05f);
         Assert.True(s.Shows("hud/text: 2"));
         s.Run(1);
         Assert.True(s.Shows("hud/text: 1"));
         s.Run(1);
-        Assert.True(s.Shows("hud/text: GO"));
-        Assert.True(s.Shows("hud/lifeNode/num_life: 3"));
+        Assert.True(s.Shows("hud/text: GO") && touch.enabled);
         s.Down();
         Assert.True(s.Shows("hud/txt_toosoon: TOO SOON"));
     }
