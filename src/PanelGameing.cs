@@ -150,7 +150,8 @@ public class PanelGameing : MonoBehaviour
 
     /// <summary>
     /// Pops a banner in by scaling from zero, then hides all banners one second after the pop
-    /// finishes. Only one banner is visible at a time because Hide runs first.
+    /// finishes, unless another banner hid it first. Only one banner is visible at a time because
+    /// Hide runs first.
     /// </summary>
     private void DOAnim(Transform trsf, float time = 0.2f)
     {
@@ -164,7 +165,8 @@ public class PanelGameing : MonoBehaviour
 
         move.onComplete = () =>
         {
-            Invoke("Hide", 1);
+            if (trsf.gameObject.activeSelf)
+                Invoke("Hide", 1);
         };
     }
 
@@ -227,8 +229,8 @@ public class PanelGameing : MonoBehaviour
     }
 
 	/// <summary>
-	/// Repeated values are ignored. A rise to 1 shows only "PERFECT"; from 2 on, the shown and
-	/// stored combo is one less than the value passed in, e.g. 3 displays "2".
+	/// Repeated values are ignored: the value passed in is stored. A rise to 1 shows only
+	/// "PERFECT"; from 2 on, the shown combo is one less than the value passed in, e.g. 3 displays "2".
 	/// </summary>
 	public void SetCombo(int val)
 	{
@@ -238,6 +240,7 @@ public class PanelGameing : MonoBehaviour
 		if (val < combVal) {
 			add = false;
 		}
+		combVal = val;
 		// Completing the previous "+1" tween applies its text update immediately before a new one
 		// starts.
 		DOTween.Kill (num_comboMove.transform, true);
@@ -261,9 +264,7 @@ public class PanelGameing : MonoBehaviour
 			move.onComplete = () => {
 				num_comboMove.gameObject.SetActive (false);
 				num_combo.text = val.ToString ();
-                // Reads combVal when the tween ends, by which time it already holds the reduced
-                // value set below.
-                OnCombo(combVal);
+                OnCombo(val);
             };
 
             DOAnim(txt_combo.transform, 0.2f);
@@ -282,7 +283,6 @@ public class PanelGameing : MonoBehaviour
 				num_combo.gameObject.SetActive (true);
 			}
 		}
-		combVal = val;
 	}
 
 	public void SetDriftScore(int val)

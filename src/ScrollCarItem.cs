@@ -53,6 +53,7 @@ public class ScrollCarItem : MonoBehaviour
 
     void _UpdateView()
     {
+        bgImg.SetActive(selected);
         if (DataModel.Instance.isCarUnlock(_idx))
         {
             lockImg.SetActive(false);

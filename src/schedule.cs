@@ -7,7 +7,8 @@ using UnityEngine;
 public class Schedule : MonoBehaviour {
 
     /// <summary>
-    /// Static, so items stay registered across scenes and instances of this component.
+    /// Static, so items can register before this component exists; destroying it, as a
+    /// scene change does, releases them.
     /// </summary>
     static List<ScheduleItemBase> list = new List<ScheduleItemBase>();
 
@@ -16,13 +17,18 @@ public class Schedule : MonoBehaviour {
 	}
 	
 	void Update () {
-        // An item that registers or unregisters during this loop changes the list mid-enumeration,
-        // and the foreach throws.
-        foreach (ScheduleItemBase item in list)
+        // A copy is walked, so an item that registers or unregisters during this loop takes effect
+        // from the next frame.
+        foreach (ScheduleItemBase item in list.ToArray())
         {
             item.Update(Time.deltaTime);
         }
 	}
+
+    void OnDestroy()
+    {
+        list.Clear();
+    }
 
     public static void Register(ScheduleItemBase item)
     {

@@ -129,9 +129,11 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static double now;
 
-        /// <summary>Drops the behaviours, timers and tweens of the scene before.</summary>
+        /// <summary>Destroys the behaviours of the scene before, and drops its timers and tweens.</summary>
         public static void NewScene()
         {
+            foreach (var m in behaviours)
+                if (m.awoken) Send(m, "OnDestroy");
             behaviours.Clear();
             coroutines.Clear();
             invokes.Clear();

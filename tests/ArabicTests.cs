@@ -25,6 +25,12 @@ public class ArabicTests
 		Assert.Equal(expected, ArabicFixer.Fix("\u0628\u064A\u062A abc 12", false, hindu));
 	}
 
+	[Fact]
+	public void WordsAreShapedByRunWithSpacesInARow()
+	{
+		Assert.Equal(" \uFE96\uFE91  \uFE96\uFE91", ArabicFixer.Fix("\u0628\u062A  \u0628\u062A", false));
+	}
+
 	[Theory]
 	[InlineData(false, false, "\uFE96\uFE91")]
 	[InlineData(true, false, "\uFE96\uFE91\u0651\u064E")]

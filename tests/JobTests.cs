@@ -84,6 +84,8 @@ public class JobTests
         s.Run(0.3f);
         Assert.True(s.Shows("hud/num_combo: 1"));
         Assert.True(s.hud.comboEffect[0].activeSelf);
+        s.hud.SetCombo(2);
+        Assert.False(s.hud.num_comboMove.gameObject.activeSelf);
         s.Until(() => s.game.pathBList.Contains(s.car.Spline) && s.car.AbsolutePosition >= 20);
         s.Down();
         s.Until(() => s.Shows("hud/txt_combolsot: COMBO LOST"));
@@ -242,13 +244,21 @@ public class JobTests
         public override void Update(float dt) => frames++;
     }
 
+    class Spawn : ScheduleItemBase
+    {
+        public Tick child;
+        public override void Update(float dt) => child ??= new Tick();
+    }
+
     [Fact]
     public void ScheduleTicksRegisteredItemsEachFrame()
     {
         var s = Play.Fresh();
+        var spawn = new Spawn();
         var tick = new Tick();
         s.Run(0.5f);
-        Schedule.UnRegister(tick);
+        Assert.Equal((30, 29), (tick.frames, spawn.child.frames));
+        Play.Fresh().Run(0.5f);
         Assert.Equal(30, tick.frames);
     }
 }

@@ -42,8 +42,8 @@ namespace ArabicSupport
 			{
 				// Case letters have a lowercase form and Arabic letters do not, so checking the
 				// middle character marks a word as Latin. Latin words are kept as they are, while
-				// runs of other words are shaped together.
-				if (char.IsLower(s.ToLower()[s.Length/2]))
+				// runs of other words, and the empty words between spaces in a row, are shaped together.
+				if (s.Length > 0 && char.IsLower(s.ToLower()[s.Length/2]))
 				{
 					line += Fix(retStr) + s + " ";
 					retStr = string.Empty;
@@ -64,9 +64,9 @@ namespace ArabicSupport
 			ArabicFixerTool.useHinduNumbers = useHinduNumbers;
 			
 			// Bare line feeds are turned into the platform newline so the split below finds every
-			// line.
+			// line; platform newlines already there are kept whole.
 			if (str.Contains("\n"))
-				str = str.Replace("\n", System.Environment.NewLine);
+				str = str.Replace(System.Environment.NewLine, "\n").Replace("\n", System.Environment.NewLine);
 			if (str.Contains(System.Environment.NewLine))
 			{
 				// Each line is shaped on its own and the lines are joined again in their original
