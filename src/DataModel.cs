@@ -41,8 +41,8 @@ public class DataModel
         _max_Score = PlayerPrefs.GetInt("maxScore", 0);
 
         // A missing key reads as 1, so sound starts on; only a stored 0 turns it off.
-        int onn = PlayerPrefs.GetInt("music", 1);
-        _audio_on = !(onn == 0);
+        int audioOn = PlayerPrefs.GetInt("music", 1);
+        _audio_on = !(audioOn == 0);
 
         int gift = PlayerPrefs.GetInt("gift", 0);
         _giftShow = !(gift == 0);
@@ -173,25 +173,25 @@ public class DataModel
         }
     }
 
-    public void SetUnlockCar(int gunId)
+    public void SetUnlockCar(int carId)
     {
         // Duplicates are ignored and no save happens in that case.
-        if (_unlockCar.Contains(gunId))
+        if (_unlockCar.Contains(carId))
         {
             return;
         }
 
-        _unlockCar.Add(gunId);
+        _unlockCar.Add(carId);
 
         Saving();
     }
 
-    public bool isCarUnlock(int gunId)
+    public bool isCarUnlock(int carId)
     {
-        return _unlockCar.Contains(gunId);
+        return _unlockCar.Contains(carId);
     }
 
-    public CarCfg GetCarCfg(int gunId)
+    public CarCfg GetCarCfg(int carId)
     {
         // The table is read once, on the first lookup, not in the constructor.
         if (!hasLoadCarCfg)
@@ -200,7 +200,7 @@ public class DataModel
         }
 
         // An id absent from the table throws KeyNotFoundException.
-        return _carCfg[gunId];
+        return _carCfg[carId];
     }
 
     public int WatchVideoCount
@@ -226,8 +226,8 @@ public class DataModel
         PlayerPrefs.SetInt("coin", _coin);
         PlayerPrefs.SetInt("maxScore", _max_Score);
 
-        int onn = _audio_on ? 1 : 0;
-        PlayerPrefs.SetInt("music", onn);
+        int audioOn = _audio_on ? 1 : 0;
+        PlayerPrefs.SetInt("music", audioOn);
 
         int gift = _giftShow ? 1 : 0;
         PlayerPrefs.SetInt("gift", gift);
