@@ -24,7 +24,7 @@ public class PanelGameOver : MonoBehaviour
     public const int maxTime = 5;
     int timeCut;
     float cutTime;
-    bool wath_Finish = false;
+    bool watchFinished = false;
 
 	void Start ()
 	{
@@ -53,7 +53,7 @@ public class PanelGameOver : MonoBehaviour
         Ads.OnAdsFinished = OnAdsFinished;
 
         
-        wath_Finish = false;
+        watchFinished = false;
         // The revive offer depends on a rewarded video being ready, while an interstitial is shown
         // at the same moment.
         if (Ads.IsLoad(Ads.AdsType.rewardVideo))
@@ -146,11 +146,11 @@ public class PanelGameOver : MonoBehaviour
             // ad and decides between reviving and ending.
             if (argType != null)
             {
-                wath_Finish = true;
+                watchFinished = true;
             }
             else
             {
-                if (wath_Finish)
+                if (watchFinished)
                     Invoke("ContinueGame", 0.1f);
                 else
                     ShowOver(false);

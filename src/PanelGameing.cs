@@ -39,7 +39,7 @@ public class PanelGameing : MonoBehaviour
     int countDown = 0;
     int combVal = 0;
     int lifeVal = 0;
-    Vector3 odlPos;
+    Vector3 oldPos;
 
     private EventTrigger eventTrigger;
 
@@ -48,7 +48,7 @@ public class PanelGameing : MonoBehaviour
 		combVal = 0;
 		num_combo.text = string.Empty;
         eventTrigger = touchImg.GetComponent<EventTrigger>();
-        odlPos = lifeNode.localPosition;
+        oldPos = lifeNode.localPosition;
     }
 
 	void Update()
@@ -317,7 +317,7 @@ public class PanelGameing : MonoBehaviour
 
     void MoveLife()
     {
-        Vector3 pos1 = odlPos;
+        Vector3 pos1 = oldPos;
         // Drops by a fifth of the screen height while doubling in size, then returns and fades its
         // background in.
         Vector3 pos2 = new Vector3(pos1.x, pos1.y - Screen.height / 5, pos1.z);

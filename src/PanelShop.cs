@@ -147,13 +147,13 @@ public class PanelShop : MonoBehaviour {
             return;
         }
 
-        CarCfg temp = DataModel.Instance.GetCarCfg(curSelected);
-        if (temp.coin > DataModel.Instance.coin)
+        CarCfg carCfg = DataModel.Instance.GetCarCfg(curSelected);
+        if (carCfg.coin > DataModel.Instance.coin)
         {
             return;
         }
 
-        DataModel.Instance.coin -= temp.coin;
+        DataModel.Instance.coin -= carCfg.coin;
         DataModel.Instance.SetUnlockCar(curSelected);
 
         // UpdateUI runs both before and after PlayUnlock, so the buttons read "UNLOCKED" before
