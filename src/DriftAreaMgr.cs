@@ -22,8 +22,8 @@ public class DriftAreaMgr : MonoBehaviour
     public D_Event OnEnterCombo;
     public D_Event OnOutCombo;
     public D_Event OnComboLost;
-    public D_Event OnToSoon;
-    public D_Event OnToLate;
+    public D_Event OnTooSoon;
+    public D_Event OnTooLate;
     public D_Event OnMiss;
     public D_Event OnSpeed;
 
@@ -101,7 +101,7 @@ public class DriftAreaMgr : MonoBehaviour
                 return;
             }
         }
-        Fire(OnToSoon);
+        Fire(OnTooSoon);
     }
 
     public void OnTouchUp()
@@ -160,7 +160,7 @@ public class DriftAreaMgr : MonoBehaviour
             {
                 driftArea = null;
                 curLine = null;
-                Fire(OnToLate);
+                Fire(OnTooLate);
             }
         }
 

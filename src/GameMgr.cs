@@ -90,8 +90,8 @@ public class GameMgr : MonoBehaviour
         roadEffectArea.OnEnterCombo = new DriftAreaMgr.D_Event(OnEnterCombo);
         roadEffectArea.OnOutCombo = new DriftAreaMgr.D_Event(OnOutCombo);
         roadEffectArea.OnComboLost = new DriftAreaMgr.D_Event(OnComboLost);
-        roadEffectArea.OnToSoon = new DriftAreaMgr.D_Event(OnToSoon);
-        roadEffectArea.OnToLate = new DriftAreaMgr.D_Event(OnToLate);
+        roadEffectArea.OnTooSoon = new DriftAreaMgr.D_Event(OnTooSoon);
+        roadEffectArea.OnTooLate = new DriftAreaMgr.D_Event(OnTooLate);
         roadEffectArea.OnMiss = new DriftAreaMgr.D_Event(OnMiss);
         roadEffectArea.OnSpeed = new DriftAreaMgr.D_Event(OnSpeed);
 
@@ -342,7 +342,7 @@ public class GameMgr : MonoBehaviour
         }
     }
 
-    void OnToSoon()
+    void OnTooSoon()
     {
         if (GodMode)
             return;
@@ -364,7 +364,7 @@ public class GameMgr : MonoBehaviour
             VibrateHelper.Vibrate(30);
     }
 
-    void OnToLate()
+    void OnTooLate()
     {
         if (GodMode)
             return;
